@@ -1,0 +1,38 @@
+using UnityEngine;
+
+/// <summary>
+/// Serializable with public fields so JsonUtility can read and write it.
+/// </summary>
+[System.Serializable]
+public class LAPTimeEntry
+{
+    public string id;
+    public string pilot;
+    public string lap_time;
+}
+
+public class BestLAPTimes : MonoBehaviour
+{
+    bool loaded = false;
+    string json;
+    public LAPTimeEntry[] top10;
+
+    // Use this for initialization
+    void Start()
+    {
+
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+    }
+
+    public void SaveLAPTime(string pilot, float time)
+    {
+        LAPTimeEntry newEntry = new LAPTimeEntry();
+        newEntry.pilot = pilot;
+        // float.ToString uses the current culture, so the decimal separator may be a comma.
+        newEntry.lap_time = time.ToString();
+    }
+}

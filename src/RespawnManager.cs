@@ -1,0 +1,39 @@
+using UnityEngine;
+
+public class RespawnManager : MonoBehaviour
+{
+    public GameObject playerPrefab;
+    public GameObject camRigPrefab;
+    public Transform respawnLocation; // point, where respawn happens, put it to checkpoint location
+
+    // Start is called before the first frame update
+    void Start()
+    {
+        
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        // Reads the legacy Input Manager axis "Jump", which must be defined. It fires every frame
+        // the axis is non-zero, so holding it respawns repeatedly.
+        if (Input.GetAxis("Jump") != 0f)
+        {
+            Respawn();
+        }
+    }
+
+    void Respawn()
+    {
+
+        // Destroy takes effect at the end of the frame, so old and new objects coexist until then.
+        GameObject.Destroy(GameObject.FindGameObjectWithTag("CamRig"));
+        foreach (GameObject g in GameObject.FindGameObjectsWithTag("Player"))
+        {
+            GameObject.Destroy(g);
+        }
+
+        GameObject.Instantiate(playerPrefab, respawnLocation.position, respawnLocation.rotation);
+        GameObject.Instantiate(camRigPrefab, respawnLocation.position, respawnLocation.rotation);
+    }
+}
