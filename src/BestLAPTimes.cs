@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -34,5 +35,19 @@ public class BestLAPTimes : MonoBehaviour
         newEntry.pilot = pilot;
         // float.ToString uses the current culture, so the decimal separator may be a comma.
         newEntry.lap_time = time.ToString();
+
+        // Keeps the ten fastest entries, fastest first.
+        List<LAPTimeEntry> entries = new List<LAPTimeEntry>();
+        if (top10 != null)
+        {
+            entries.AddRange(top10);
+        }
+        entries.Add(newEntry);
+        entries.Sort((a, b) => float.Parse(a.lap_time).CompareTo(float.Parse(b.lap_time)));
+        if (entries.Count > 10)
+        {
+            entries.RemoveRange(10, entries.Count - 10);
+        }
+        top10 = entries.ToArray();
     }
 }

@@ -163,5 +163,6 @@ public class DroneThruster : MonoBehaviour
 
     public void DrainPower(float thrust)
     {
+        currPowerLevel -= thrust * powerConsumptionFactor;
     }
 }

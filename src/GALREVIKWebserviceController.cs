@@ -173,8 +173,8 @@ public class GALREVIKWebserviceController : MonoBehaviour
         }
 
         // isLoading is also set inside the coroutine, and the coroutine checks it again, so one
-        // load starts even when this runs on several frames.
-        if(profileReceived && !isLoading)
+        // load starts even when this runs on several frames; once loaded, sceneLoaded stops it.
+        if(profileReceived && !isLoading && !sceneLoaded)
         {
             LoadingMenu.SetActive(true);
             ServiceAgreementMenu.SetActive(false);
@@ -334,8 +334,8 @@ public class GALREVIKWebserviceController : MonoBehaviour
     }
 
     /// <summary>
-    /// Runs on the controller, which is not marked DontDestroyOnLoad, so when the load replaces the
-    /// scene this object may be destroyed before the flags below are set.
+    /// Runs on the controller, whose object is kept by DontDestroyOnLoad, so the flags below are
+    /// set after the load has replaced the scene.
     /// </summary>
     private IEnumerator LoadScene(int sceneIndex)
     {

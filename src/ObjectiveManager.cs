@@ -52,6 +52,8 @@ public class ObjectiveManager : MonoBehaviour
 
     public static void UnRegisterObjective(string objectiveName)
     {
+        ObjectiveManager manager = ObjectiveManager.instance;
+        manager.objectives.Remove(manager.FindRegisteredObjective(objectiveName));
     }
 
     public static void SetActiveObjective(string objectiveName)

@@ -47,8 +47,7 @@ public class UISettingsMenu : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        // This raises "Pause", which is not the "Paused" event that the escape menu listens for.
-        GenericEventManager.TriggerEvent("Pause");
+        GenericEventManager.TriggerEvent("Paused");
     }
 
     private void OnEnable()

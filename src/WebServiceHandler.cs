@@ -69,6 +69,7 @@ public class WebServiceHandler : MonoBehaviour {
         InitSession();
         InitTrackLAP();
         InitTrackLAPPoint();
+        InitOrderJobEntry();
     }
 
     void OnEnable()
@@ -270,9 +271,6 @@ public class WebServiceHandler : MonoBehaviour {
     {
     }
 
-    /// <summary>
-    /// Init never calls this, so orderJobEntryData stays null unless it was set elsewhere.
-    /// </summary>
     void InitOrderJobEntry()
     {
         this.orderJobEntryData = new LanriVik.wsOrderJobEntry();

@@ -5,6 +5,20 @@ using UnityEngine.Audio;
 namespace AudioSystem
 {
     /// <summary>
+    /// What a clip is used for; each type plays through its own mixer group.
+    /// </summary>
+    public enum ClipType
+    {
+        Master,
+        UI,
+        Dialog,
+        Effects,
+        Notifications,
+        Music,
+        Drone
+    }
+
+    /// <summary>
     /// Groups an audio source and clip with its ClipType.
     /// </summary>
     public class AudioStruct

@@ -3,6 +3,14 @@ using UnityEngine;
 
 namespace ItemOrderSystem
 {
+    public enum OrderItemType
+    {
+        A,
+        B,
+        C,
+        D
+    }
+
     public static class OrderSystem
     {
         public static OrderItemType GetRandomItemType()

@@ -305,3 +305,23 @@ public class wsOrderJobEntry
     }
 }
 }
+
+namespace LanriVik
+{
+    /// <summary>
+    /// Online status of the web services: NONE before the first check, INIT while it runs.
+    /// </summary>
+    public enum WSState
+    {
+        NONE,
+        INIT,
+        ONLINE,
+        OFFLINE,
+        ERROR
+    }
+
+    /// <summary>
+    /// Called once a request's reply has been parsed, with whether it held a record.
+    /// </summary>
+    public delegate void WSResultCallback(bool success);
+}
