@@ -21,7 +21,6 @@ namespace UnityEngine
         /// Radians per second around each world axis.
         /// </summary>
         public Vector3 angularVelocity;
-        public bool isKinematic;
 
         public Vector3 position
         {
@@ -59,10 +58,6 @@ namespace UnityEngine
 
         internal void Step(float deltaTime)
         {
-            if (isKinematic)
-            {
-                return;
-            }
             transform.position = transform.position + velocity * deltaTime;
             float speed = angularVelocity.magnitude;
             if (speed > 0f)
@@ -123,8 +118,6 @@ namespace UnityEngine
     {
         Vector3[] positions = new Vector3[0];
 
-        public int positionCount { get { return positions.Length; } }
-
         public void SetPositions(Vector3[] newPositions)
         {
             positions = (Vector3[])newPositions.Clone();
@@ -138,7 +131,6 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public float fieldOfView = 60f;
     }
 
     public class AudioListener : Behaviour
@@ -225,25 +217,18 @@ namespace UnityEngine
     public enum FontStyle
     {
         Normal,
-        Bold,
-        Italic,
-        BoldAndItalic
+        Bold
     }
 
     public enum KeyCode
     {
-        None,
-        Space,
-        Escape,
-        Mouse0,
-        Mouse1
+        None
     }
 
     public enum CursorLockMode
     {
         None,
-        Locked,
-        Confined
+        Locked
     }
 
     public static class Cursor
@@ -303,10 +288,5 @@ namespace UnityEngine
         public RangeAttribute(float min, float max)
         {
         }
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public class SerializeField : Attribute
-    {
     }
 }

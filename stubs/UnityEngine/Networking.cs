@@ -57,7 +57,6 @@ namespace UnityEngine.Networking
         public bool isNetworkError { get; private set; }
         public bool isHttpError { get; private set; }
         public string error { get; private set; }
-        public long responseCode { get; private set; }
 
         /// <summary>
         /// A POST of the form's fields, url-encoded.
@@ -84,7 +83,7 @@ namespace UnityEngine.Networking
             {
                 using (HttpResponseMessage response = await client.PostAsync(url, new FormUrlEncodedContent(form.fields)).ConfigureAwait(false))
                 {
-                    responseCode = (long)response.StatusCode;
+                    int responseCode = (int)response.StatusCode;
                     if (downloadHandler != null)
                     {
                         downloadHandler.text = await response.Content.ReadAsStringAsync().ConfigureAwait(false);

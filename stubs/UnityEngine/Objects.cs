@@ -73,11 +73,6 @@ namespace UnityEngine
             }
         }
 
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            return EngineHost.Clone(original, null, false, Vector3.zero, Quaternion.identity);
-        }
-
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             return EngineHost.Clone(original, null, true, position, rotation);
@@ -320,8 +315,6 @@ namespace UnityEngine
                 }
             }
         }
-
-        public bool isActiveAndEnabled { get { return enabledValue && gameObject.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour
@@ -355,17 +348,6 @@ namespace UnityEngine
             foreach (Coroutine c in EngineHost.coroutines)
             {
                 if (c.owner == this && c.routine == routine)
-                {
-                    c.done = true;
-                }
-            }
-        }
-
-        public void StopCoroutine(string methodName)
-        {
-            foreach (Coroutine c in EngineHost.coroutines)
-            {
-                if (c.owner == this && c.methodName == methodName)
                 {
                     c.done = true;
                 }
@@ -406,10 +388,6 @@ namespace UnityEngine
         {
             get { return ReferenceEquals(parentTransform, null) ? this : parentTransform.root; }
         }
-
-        public int childCount { get { return children.Count; } }
-
-        public Transform GetChild(int index) { return children[index]; }
 
         public void SetParent(Transform newParent)
         {
@@ -493,7 +471,6 @@ namespace UnityEngine
     {
         internal MonoBehaviour owner;
         internal IEnumerator routine;
-        internal string methodName;
         internal Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object waitingFor;
         internal double resumeTime;
@@ -505,9 +482,6 @@ namespace UnityEngine
             this.owner = owner;
             this.routine = routine;
             stack.Push(routine);
-            string typeName = routine.GetType().Name;
-            // compiler-made iterators are named "<MethodName>d__N"
-            methodName = typeName.StartsWith("<") ? typeName.Substring(1, typeName.IndexOf('>') - 1) : typeName;
         }
     }
 

@@ -81,11 +81,6 @@ namespace UnityEngine
             Values[key] = "f" + value.ToString("R", CultureInfo.InvariantCulture);
         }
 
-        public static bool HasKey(string key)
-        {
-            return Values.ContainsKey(key);
-        }
-
         public static void DeleteKey(string key)
         {
             Values.Remove(key);
