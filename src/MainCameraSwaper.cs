@@ -102,11 +102,12 @@ public class MainCameraSwaper : MonoBehaviour
         }
 
         SetCameraState(cameraTags[lastActive], false);
-        // If no object carries the target tag, the previous camera is re-enabled so a camera stays
-        // on.
+        // If no object carries the target tag, the previous camera is re-enabled and stays the
+        // current one.
         if (!SetCameraState(cameraTags[currentActive], true))
         {
             SetCameraState(cameraTags[lastActive], true);
+            currentActive = lastActive;
         }
     }
 
@@ -127,6 +128,7 @@ public class MainCameraSwaper : MonoBehaviour
         if (!SetCameraState(cameraTags[currentActive], true))
         {
             SetCameraState(cameraTags[lastActive], true);
+            currentActive = lastActive;
         }
     }
 

@@ -135,18 +135,17 @@ public class SessionStatsManager : MonoBehaviour
             airtime = 0f;
             LastDestroyedTime = Time.time;
             isDestroyed = true;
-        }
-        // The penalty is added on every event, including repeats inside the 0.2 s window that were
-        // not counted as crashes.
-        if (isOverTime)
-        {
-            penalty += payPerCrashOT;
-            ScreenMessageManager.PutMessage("Crash -" + payPerCrashOT.ToString(), Color.black, Color.red);
-        } else
-        {
-            // payPerCrash has no initializer, so it is 0 unless set in the Inspector.
-            penalty += payPerCrash;
-            ScreenMessageManager.PutMessage("Crash -" + payPerCrash.ToString(), Color.black, Color.red);
+            // The penalty goes with the counted crash, so repeats inside the window cost nothing.
+            if (isOverTime)
+            {
+                penalty += payPerCrashOT;
+                ScreenMessageManager.PutMessage("Crash -" + payPerCrashOT.ToString(), Color.black, Color.red);
+            } else
+            {
+                // payPerCrash has no initializer, so it is 0 unless set in the Inspector.
+                penalty += payPerCrash;
+                ScreenMessageManager.PutMessage("Crash -" + payPerCrash.ToString(), Color.black, Color.red);
+            }
         }
     }
     void OnRespawned()

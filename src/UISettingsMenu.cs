@@ -66,7 +66,7 @@ public class UISettingsMenu : MonoBehaviour
 
     private void OnUnPaused()
     {
-        // Any unpause closes this menu, and closing also saves the slider values.
+        // Any unpause closes this menu, and closing an opened menu also saves the slider values.
         CloseMenu();
     }
 
@@ -92,9 +92,9 @@ public class UISettingsMenu : MonoBehaviour
 
     public void CloseMenu()
     {
-        // Closing always writes the UI back to the manager and saves, even if the menu was never
-        // opened. In that case the sliders hold their scene defaults.
-        UIToValues();
+        // Only a menu opened since its last close writes the UI back and saves; otherwise the
+        // sliders still hold their scene defaults, not the loaded settings.
+        if (setState) UIToValues();
         setState = false;
         StartCoroutine(MoveMenu());
     }

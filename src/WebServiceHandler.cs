@@ -314,11 +314,12 @@ public class WebServiceHandler : MonoBehaviour {
             www.downloadHandler = new DownloadHandlerBuffer();
             yield return www.SendWebRequest();
 
-            // On a network or HTTP error, neither the parser nor the caller's callback runs, so
-            // callers get no failure result.
+            // On a network or HTTP error the parser gets an empty reply, so its failure branch runs
+            // and the caller's callback gets a failure result.
             if (www.isNetworkError || www.isHttpError)
             {
                 Debug.Log(www.error);
+                Callback("");
             }
             else
             {

@@ -82,21 +82,11 @@ public class MenuTests : EngineTest
     }
 
     [Fact]
-    public void SettingsMenuShowsSavedValuesAndSavesEditsWhenTheGameUnpauses()
+    public void SettingsMenuShowsSavedValuesAndSavesEditsWhenTheGameUnpausesOnlyIfItWasOpened()
     {
         PlayerPrefs.SetInt("AudioMusicVolume", 50);
-        LoadGame();
+        UISettingsMenu menu = SettingsMenu();
         AudioMixer mixer = GameObject.Find("AudioManager").GetComponent<AudioManager>().mixer;
-        UISettingsMenu menu = null;
-        EngineHost.Build(() =>
-        {
-            GameObject go = new GameObject("SettingsMenu", typeof(RectTransform));
-            menu = Add<UISettingsMenu>(go, m => Fill(m));
-            menu.statusPanel = go.GetComponent<RectTransform>();
-            menu.statusPanel.anchoredPosition = new Vector2(900f, 0f);
-            menu.inactivePosition = new Vector3(900f, 0f, 0f);
-            menu.moveSpeed = 0.2f;
-        });
         Frames(1);
         Assert.Equal(0f, Time.timeScale);
         mixer.GetFloat("VolMusic", out float music);
@@ -108,14 +98,22 @@ public class MenuTests : EngineTest
         Assert.Equal(50f.ToString("N"), menu.UIAudioMusic.text);
         Assert.Equal(200f.ToString("F1"), menu.UIYaw.text);
         menu.UIAudioSliderMusic.value = 100f;
-        menu.UISliderYaw.value = 120f;
+        menu.UISliderRollAndPitch.value = 120f;
         GameObject.Find("EscapeMenu").GetComponent<UIEscapeMenuHandler>().Unpause();
         Frames(40);
         Assert.True((menu.statusPanel.anchoredPosition - new Vector2(900f, 0f)).magnitude <= 1f);
         mixer.GetFloat("VolMusic", out music);
         Assert.Equal(0f, music);
+        // the next run resumes without opening the menu
         EngineHost.Reset();
-        Assert.Equal(120f, PlayerPrefs.GetFloat("yawSense", 0f));
+        SettingsMenu();
+        Frames(1);
+        GameObject.Find("EscapeMenu").GetComponent<UIEscapeMenuHandler>().Unpause();
+        Frames(40);
+        SettingsManager settings = GameObject.Find("SettingsManager").GetComponent<SettingsManager>();
+        Assert.Equal((120f, 100), (settings.pitchSense, settings.AudioMusicVolume));
+        EngineHost.Reset();
+        Assert.Equal(120f, PlayerPrefs.GetFloat("pitchSense", 0f));
         Assert.Equal(100, PlayerPrefs.GetInt("AudioMusicVolume", 0));
     }
 
@@ -267,6 +265,25 @@ public class MenuTests : EngineTest
         Frames(1);
         Assert.False(canvas.activeSelf);
         Assert.False(speaker.isPlaying);
+    }
+
+    /// <summary>
+    /// The game scene with a closed settings menu built into it.
+    /// </summary>
+    static UISettingsMenu SettingsMenu()
+    {
+        LoadGame();
+        UISettingsMenu menu = null;
+        EngineHost.Build(() =>
+        {
+            GameObject go = new GameObject("SettingsMenu", typeof(RectTransform));
+            menu = Add<UISettingsMenu>(go, m => Fill(m));
+            menu.statusPanel = go.GetComponent<RectTransform>();
+            menu.statusPanel.anchoredPosition = new Vector2(900f, 0f);
+            menu.inactivePosition = new Vector3(900f, 0f, 0f);
+            menu.moveSpeed = 0.2f;
+        });
+        return menu;
     }
 
     static void Fill(MonoBehaviour target)

@@ -47,7 +47,7 @@ public class SceneryTests : EngineTest
     }
 
     [Fact]
-    public void CameraCyclingWrapsBothWaysAndAMissingTagKeepsTheLastCameraOn()
+    public void CameraCyclingWrapsBothWaysAndAMissingTagKeepsTheLastCameraOnAlone()
     {
         LoadGame();
         Camera third = GameObject.Find("Cam3rdPerson").GetComponent<Camera>();
@@ -64,6 +64,15 @@ public class SceneryTests : EngineTest
         EngineHost.Press("NextCamera");
         Frames(1);
         Assert.Equal((false, true), (third.enabled, first.enabled));
+        EngineHost.Press("_3rdPCamera");
+        Frames(1);
+        Assert.Equal((true, false), (third.enabled, first.enabled));
+        EngineHost.Press("PreviousCamera");
+        Frames(1);
+        Assert.Equal((true, false), (third.enabled, first.enabled));
+        EngineHost.Press("FPCamera");
+        Frames(1);
+        Assert.Equal((false, false, true, true), (third.enabled, third.GetComponent<AudioListener>().enabled, first.enabled, first.GetComponent<AudioListener>().enabled));
     }
 
     [Fact]

@@ -111,7 +111,7 @@ public class StartupTests : EngineTest
     [Theory]
     [InlineData(true, "HTTP/1.1 404 Not Found")]
     [InlineData(false, "Cannot connect to destination host")]
-    public void FailingOrUnreachableServiceKeepsTheLoadingMenu(bool reachable, string error)
+    public void FailingOrUnreachableServiceGoesOfflineAndQuitsToTheFallbackLink(bool reachable, string error)
     {
         StartServer();
         string uri = server.BaseUri;
@@ -126,9 +126,11 @@ public class StartupTests : EngineTest
         BootCounted(uri);
         Frames(50);
         Assert.Equal("loading", Menu());
-        Assert.Equal(WSState.INIT, WebServiceHandler.instance.GetStatus());
+        Assert.Equal(WSState.OFFLINE, WebServiceHandler.instance.GetStatus());
         Assert.Contains(error, log);
         Assert.Equal(0, levelBuilds);
+        Controller().QuitGame();
+        Assert.Equal(new[] { "OpenURL: https://www.examplestudio.example/", "Quit" }, log.GetRange(log.Count - 2, 2));
         NothingThrew();
     }
 
@@ -160,6 +162,19 @@ public class StartupTests : EngineTest
         int saved = log.IndexOf("Stats saved. Ready to leave..");
         Assert.True(saved >= 0);
         Assert.Equal(new[] { "OpenURL: " + server.BaseUri, "Quit" }, log.GetRange(saved + 1, log.Count - saved - 1));
+        NothingThrew();
+    }
+
+    [Fact]
+    public void QuitAfterTheServiceWentAwayOpensTheLinkAndQuits()
+    {
+        PlayToLevel();
+        server.Dispose();
+        GameObject.Find("EscapeMenu").GetComponent<UIEscapeMenuHandler>().QuitGame();
+        Frames(3);
+        Assert.True(EngineHost.quitRequested);
+        Assert.Contains("Failed to save stats. leaving anyway...", log);
+        Assert.Equal(new[] { "OpenURL: " + server.BaseUri, "Quit" }, log.GetRange(log.Count - 2, 2));
         NothingThrew();
     }
 

@@ -91,7 +91,7 @@ public class StatsTests : EngineTest
         GenericEventManager.StartListening("ShiftOverTimeEnded", onOvertimeEnded);
         GenericEventManager.TriggerEvent("OrderItemReceived");
         GenericEventManager.TriggerEvent("NonOrderItemReceived");
-        Frames(5);
+        Frames(10);
         foreach (string name in new[] { "OrderItemReceived", "NonOrderItemReceived", "OrderCompleted", "DroneCrashed" })
         {
             GenericEventManager.TriggerEvent(name);
@@ -109,16 +109,19 @@ public class StatsTests : EngineTest
     }
 
     [Fact]
-    public void CrashesWithinAFifthOfASecondCountOnceButEachIsPenalised()
+    public void CrashesWithinAFifthOfASecondCountAndArePenalisedOnce()
     {
         LoadGame();
         SessionStatsManager stats = Stats();
+        stats.shiftTimeRemaining = 0.5f;
         Frames(15);
+        GenericEventManager.TriggerEvent("DroneCrashed");
         GenericEventManager.TriggerEvent("DroneCrashed");
         Frames(5);
         GenericEventManager.TriggerEvent("DroneCrashed");
         Assert.Equal(1, stats.crashes);
-        Assert.Equal(100, stats.penalty);
+        Assert.Equal(50, stats.penalty);
+        Assert.Equal(new[] { "Crash -50" }, Messages());
         Frames(10);
         GenericEventManager.TriggerEvent("DroneCrashed");
         Assert.Equal(2, stats.crashes);
