@@ -194,9 +194,9 @@ public class MenuTests : EngineTest
     public void IntroVideoLoadsTheLevelWhenItEnds()
     {
         Intro();
-        Frames(250);
+        Frames(280);
         Assert.Null(GameObject.Find("Level"));
-        Frames(60);
+        Frames(30);
         Assert.NotNull(GameObject.Find("Level"));
         Assert.Null(GameObject.Find("Intro"));
     }
@@ -301,8 +301,7 @@ public class MenuTests : EngineTest
     {
         EngineHost.RegisterScene(1, () => Make("Level"));
         GameObject intro = Make("Intro");
-        VideoPlayer video = Add<VideoPlayer>(intro, v => v.length = 6.0);
+        Add<VideoPlayer>(intro, v => v.length = 6.0);
         Add<LoadSceneAfterVideo>(intro, l => l.sceneID = 1);
-        video.Play();
     }
 }

@@ -74,12 +74,22 @@ namespace UnityEngine.Video
 {
     /// <summary>
     /// Shows nothing: isPlaying is true from Play until length seconds of game time have passed.
+    /// With playOnAwake it plays by itself once it is enabled on an active object.
     /// </summary>
     public class VideoPlayer : Behaviour
     {
         public double length;
+        public bool playOnAwake = true;
         bool playing;
         float playStart;
+
+        void OnEnable()
+        {
+            if (playOnAwake)
+            {
+                Play();
+            }
+        }
 
         public bool isPlaying { get { return playing && Time.time < playStart + length; } }
 
