@@ -235,7 +235,7 @@ public class LAPTimeController : MonoBehaviour
         // unchanged.
         if (newTime < activeLAP.bestLAPTime)
         {
-            ScreenMessageManager.PutMessage("NEW BEST: " + GetFormatedDeltaTime(newTime), Color.black, Color.green);
+            ScreenMessageManager.PutMessage("NEW BEST: " + GetFormatedTime(newTime), Color.black, Color.green);
             activeLAP.bestLAPTime = newTime;
             // This is a copy, so clearing checkPointTimes at the next lap start keeps the best
             // splits.
@@ -245,7 +245,7 @@ public class LAPTimeController : MonoBehaviour
         }
         else
         {
-            ScreenMessageManager.PutMessage("LAP TIME: " + GetFormatedDeltaTime(newTime), Color.black, Color.white);
+            ScreenMessageManager.PutMessage("LAP TIME: " + GetFormatedTime(newTime), Color.black, Color.white);
         }
         // new time bzw. Performance Daten schicken
         int trkID = 0;
@@ -301,6 +301,12 @@ public class LAPTimeController : MonoBehaviour
 
     void OnTrackSaved(bool success)
     {
+        // Without the lap's row the splits have nothing to belong to, so they are not sent.
+        if (!success)
+        {
+            isSaving = false;
+            return;
+        }
         StartCoroutine(SaveWayPoints());
     }
     /// <summary>

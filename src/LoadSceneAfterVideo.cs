@@ -13,6 +13,7 @@ public class LoadSceneAfterVideo : MonoBehaviour
 
     private VideoPlayer myPlayer;       // The video player component
     private bool sceneLoaded = false;   // Whether the scene has been (asynchronously) loaded
+    private bool sceneLoading = false;  // Whether the load has been started, so it starts once
     private DefaultActions inputAction;
 
     private void Awake()
@@ -70,6 +71,8 @@ public class LoadSceneAfterVideo : MonoBehaviour
     /* Load the scene sceneIndex asynchronously in the background. */
     IEnumerator LoadScene(int sceneIndex)
     {
+        if (sceneLoading) yield break;
+        sceneLoading = true;
         AsyncOperation asyncLoad = SceneManager.LoadSceneAsync(sceneIndex);
 
         while (!asyncLoad.isDone)

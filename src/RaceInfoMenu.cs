@@ -70,7 +70,7 @@ public class RaceInfoMenu : MonoBehaviour
         StopCoroutine(BlinkAndFadeUIText(UILAPsStarted, Color.green, highlightDuration, fadeDuration));
         StartCoroutine(BlinkAndFadeUIText(UILAPsStarted, Color.green, highlightDuration, fadeDuration));
         // A started lap slides the panel in; if it is already sliding out, that slide finishes
-        // first and this request is lost.
+        // first and the panel then slides back in.
         SetActive(true);
     }
     void OnLAPFinished()
@@ -119,12 +119,15 @@ public class RaceInfoMenu : MonoBehaviour
             UIText.color = Color.Lerp(UIText.color, normalTextColor, fadeSpeed * Time.deltaTime);
             yield return null;
         }
+        // The eased fade stops short of the normal color, so it is set once the fade time is over.
+        UIText.color = normalTextColor;
     }
     IEnumerator MoveMenu()
     {
-        if (isMoving == true)
+        // A request made mid-slide waits for that slide to end, then slides to its own state.
+        while (isMoving == true)
         {
-            yield break;
+            yield return null;
         }
         isMoving = true;
         float remainingDistance = 999;

@@ -94,11 +94,10 @@ public class SessionMenuController : MonoBehaviour
     }
     public void UpdateUI()
     {
-        // Seconds are shown as m:ss; 125.4 s gives "2:05", and the fractional seconds are rounded
-        // by the format string, so 59.6 s shows ":60".
-        UIElapsed.text = string.Format("{0:0}:{1:00}", Mathf.Floor(myManager.elapsedTime / 60), myManager.elapsedTime % 60);
-        UIAirTime.text = string.Format("{0:0}:{1:00}", Mathf.Floor(myManager.airtime / 60), myManager.airtime % 60);
-        UITotalAir.text = string.Format("{0:0}:{1:00}", Mathf.Floor(myManager.totalair / 60), myManager.totalair % 60);
+        // Seconds are shown as m:ss in whole seconds; 125.4 s gives "2:05", and 59.6 s "0:59".
+        UIElapsed.text = string.Format("{0:0}:{1:00}", Mathf.Floor(myManager.elapsedTime / 60), Mathf.Floor(myManager.elapsedTime % 60));
+        UIAirTime.text = string.Format("{0:0}:{1:00}", Mathf.Floor(myManager.airtime / 60), Mathf.Floor(myManager.airtime % 60));
+        UITotalAir.text = string.Format("{0:0}:{1:00}", Mathf.Floor(myManager.totalair / 60), Mathf.Floor(myManager.totalair % 60));
         UITakeOffs.text = myManager.takeoffs.ToString("N0");
         UILandings.text = myManager.landings.ToString("N0");
         UIRespawns.text = myManager.respawns.ToString("N0");
@@ -122,19 +121,20 @@ public class SessionMenuController : MonoBehaviour
         while (startTime + highlightTime + fadeTime > Time.time)
         {
             UIText.fontStyle = FontStyle.Normal;
-            // This is an exponential approach, so the color may not fully reach normalTextColor by
-            // the time the loop ends.
+            // This is an exponential approach toward normalTextColor.
             UIText.color = Color.Lerp(UIText.color, normalTextColor, fadeSpeed * Time.deltaTime);
             yield return null;
         }
+        // The eased fade stops short of the normal color, so it is set once the fade time is over.
+        UIText.color = normalTextColor;
     }
     IEnumerator MoveMenu()
     {
-        // Only one slide runs at a time; a SetActive during a slide changes setState but the
-        // running slide keeps its original target.
-        if (isMoving == true)
+        // Only one slide runs at a time; a SetActive during a slide waits for it to end, then
+        // slides to its own state.
+        while (isMoving == true)
         {
-            yield break;
+            yield return null;
         }
         isMoving = true;
         // Starts above the 1-unit stop threshold so the loop runs at least once.

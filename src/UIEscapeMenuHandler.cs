@@ -102,8 +102,7 @@ public class UIEscapeMenuHandler : MonoBehaviour
         Cursor.lockState = CursorLockMode.None;
         Cursor.visible = true;
         setState = true;
-        // MoveMenu leaves at once if a slide is running, so a pause request made mid-slide has no
-        // effect on the target.
+        // If a slide is running, MoveMenu waits for it to end and then slides to this state.
         StartCoroutine(MoveMenu());
     }
 
@@ -123,7 +122,8 @@ public class UIEscapeMenuHandler : MonoBehaviour
 
     private IEnumerator MoveMenu()
     {
-        if (isMoving) yield break;
+        // A request made mid-slide waits for that slide to end, then slides to its own state.
+        while (isMoving) yield return null;
         isMoving = true;
         float remainingDistance = 999;
 

@@ -166,16 +166,16 @@ public class UIJobStats : MonoBehaviour
 
         if (isOverTime)
         {
-            // Minutes and seconds. For 125.7 s, Floor(125.7 / 60) is 2 and 125.7 % 60 is 5.7,
-            // which formats as "2:06" because the seconds are rounded.
-            UIshiftTime.text = string.Format("{0:0}:{1:00}", Mathf.Floor(myManager.shiftOverTime / 60f), myManager.shiftOverTime % 60f);
+            // Minutes and whole seconds. For 125.7 s, Floor(125.7 / 60) is 2 and Floor(125.7 % 60)
+            // is 5, which formats as "2:05"; seconds never round up to 60.
+            UIshiftTime.text = string.Format("{0:0}:{1:00}", Mathf.Floor(myManager.shiftOverTime / 60f), Mathf.Floor(myManager.shiftOverTime % 60f));
         }
         else
         {
-            UIshiftTime.text = string.Format("{0:0}:{1:00}", Mathf.Floor(myManager.shiftTimeRemaining / 60f), myManager.shiftTimeRemaining % 60f);
+            UIshiftTime.text = string.Format("{0:0}:{1:00}", Mathf.Floor(myManager.shiftTimeRemaining / 60f), Mathf.Floor(myManager.shiftTimeRemaining % 60f));
         }
-        UIcurrentOrderTime.text = string.Format("{0:0}:{1:00}", Mathf.Floor(myManager.currentOrderTime / 60f), myManager.currentOrderTime % 60f);
-        UIaverageOrderTime.text = string.Format("{0:0}:{1:00}", Mathf.Floor(myManager.averageOrderTime / 60f), myManager.averageOrderTime % 60f);
+        UIcurrentOrderTime.text = string.Format("{0:0}:{1:00}", Mathf.Floor(myManager.currentOrderTime / 60f), Mathf.Floor(myManager.currentOrderTime % 60f));
+        UIaverageOrderTime.text = string.Format("{0:0}:{1:00}", Mathf.Floor(myManager.averageOrderTime / 60f), Mathf.Floor(myManager.averageOrderTime % 60f));
         UIorders.text = myManager.ordersFulfilled.ToString("N0");
         UIitems.text = myManager.itemsDelivered.ToString("N0");
         UIerrors.text = myManager.nonOrderItems.ToString("N0");
@@ -188,8 +188,7 @@ public class UIJobStats : MonoBehaviour
     {
         float startTime = Time.time;
         // Bold blink color for highlightTime, then a fade toward normalTextColor over fadeTime.
-        // The fade moves fadeSpeed * deltaTime of the gap each frame, so it may not reach the
-        // normal color.
+        // The fade moves fadeSpeed * deltaTime of the gap each frame.
         while (startTime + highlightTime > Time.time)
         {
             UIText.fontStyle = FontStyle.Bold;
@@ -202,11 +201,14 @@ public class UIJobStats : MonoBehaviour
             UIText.color = Color.Lerp(UIText.color, normalTextColor, fadeSpeed * Time.deltaTime);
             yield return null;
         }
+        // The eased fade stops short of the normal color, so it is set once the fade time is over.
+        UIText.color = normalTextColor;
     }
 
     private IEnumerator MoveMenu()
     {
-        if (isMoving) yield break;
+        // A request made mid-slide waits for that slide to end, then slides to its own state.
+        while (isMoving) yield return null;
         isMoving = true;
         float remainingDistance = 999;
 
@@ -241,8 +243,7 @@ public class UIJobStats : MonoBehaviour
     public void SetActive(bool newState)
     {
         setState = newState;
-        // The call is made by name and skipped while a slide is running, so setState can change
-        // without the panel following.
+        // The call is made by name; while a slide is running it waits for that slide to end.
         StartCoroutine("MoveMenu");
 
     }

@@ -101,7 +101,8 @@ public class UISettingsMenu : MonoBehaviour
 
     private IEnumerator MoveMenu()
     {
-        if (isMoving) yield break;
+        // A request made mid-slide waits for that slide to end, then slides to its own state.
+        while (isMoving) yield return null;
         isMoving = true;
         float remainingDistance = 999;
 

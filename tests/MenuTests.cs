@@ -165,6 +165,13 @@ public class MenuTests : EngineTest
         Assert.False(Cursor.visible);
         Assert.True(rig.activeSelf);
         Assert.True((menu.statusPanel.anchoredPosition - new Vector2(0f, 900f)).magnitude <= 1f);
+        EngineHost.Press("Pause");
+        Frames(5);
+        menu.Unpause();
+        Frames(80);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.True(rig.activeSelf);
+        Assert.True((menu.statusPanel.anchoredPosition - new Vector2(0f, 900f)).magnitude <= 1f);
         menu.JoinDiscord();
         menu.OpenWebsite();
         menu.OpenFaceBook();

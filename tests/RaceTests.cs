@@ -34,7 +34,7 @@ public class RaceTests : EngineTest
         Pass("Gate0", 50);
         Frames(10);
 
-        Assert.Contains("NEW BEST: 3.00", Messages());
+        Assert.Contains("NEW BEST: 0:3.00", Messages());
         Assert.Equal("0:3.00", ui.BestTime.text);
         Assert.Contains(rows, r => r.StartsWith("service_track_lap_insert") && r.Contains("\"track_id\":1"));
         Assert.Equal(2, rows.FindAll(r => r.StartsWith("service_track_lappoint_insert")).Count);
@@ -76,14 +76,14 @@ public class RaceTests : EngineTest
         Assert.Contains("0:1.20   +0.20", Messages());
         Pass("Gate2", 60);
         Pass("Gate0", 60);
-        Assert.Contains("LAP TIME: 3.60", Messages());
-        Assert.DoesNotContain("NEW BEST: 3.60", Messages());
+        Assert.Contains("LAP TIME: 0:3.60", Messages());
+        Assert.DoesNotContain("NEW BEST: 0:3.60", Messages());
 
         Pass("Gate1", 40);
         Assert.Contains("0:0.80   -0.20", Messages());
         Pass("Gate2", 40);
         Pass("Gate0", 40);
-        Assert.Contains("NEW BEST: 2.40", Messages());
+        Assert.Contains("NEW BEST: 0:2.40", Messages());
         Assert.Equal("0:2.40", LAPTimeController.instance.GetBestTime());
     }
 
