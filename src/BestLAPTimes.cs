@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -33,8 +34,8 @@ public class BestLAPTimes : MonoBehaviour
     {
         LAPTimeEntry newEntry = new LAPTimeEntry();
         newEntry.pilot = pilot;
-        // float.ToString uses the current culture, so the decimal separator may be a comma.
-        newEntry.lap_time = time.ToString();
+        // Written with a decimal point whatever the locale, as the service's lap times are.
+        newEntry.lap_time = time.ToString(CultureInfo.InvariantCulture);
 
         // Keeps the ten fastest entries, fastest first.
         List<LAPTimeEntry> entries = new List<LAPTimeEntry>();
@@ -43,7 +44,7 @@ public class BestLAPTimes : MonoBehaviour
             entries.AddRange(top10);
         }
         entries.Add(newEntry);
-        entries.Sort((a, b) => float.Parse(a.lap_time).CompareTo(float.Parse(b.lap_time)));
+        entries.Sort((a, b) => float.Parse(a.lap_time, CultureInfo.InvariantCulture).CompareTo(float.Parse(b.lap_time, CultureInfo.InvariantCulture)));
         if (entries.Count > 10)
         {
             entries.RemoveRange(10, entries.Count - 10);

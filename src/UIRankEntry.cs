@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -26,9 +27,9 @@ public class UIRankEntry : MonoBehaviour
             pilot.text = myEntry.pilot;
 
             float timeConverted = 100000000;
-            // An unparsable lap time falls back to the large sentinel, so it shows as a very long
-            // time.
-            if (!float.TryParse(myEntry.lap_time, out timeConverted))
+            // Lap times carry a decimal point whatever the locale. An unparsable one falls back to
+            // the large sentinel, so it shows as a very long time.
+            if (!float.TryParse(myEntry.lap_time, NumberStyles.Float, CultureInfo.InvariantCulture, out timeConverted))
                 timeConverted = 100000000;
             time.text = GetFormatedTime(timeConverted);
         }

@@ -38,10 +38,11 @@ public class WebServiceHandler : MonoBehaviour {
                 {
                     Debug.LogError("There needs to be one active WebServiceHandler script on a GameObject in your scene.");
                 }
-                else
+                else if (serviceHandler.status == LanriVik.WSState.NONE)
                 {
-                    // Init runs the first time instance is used, which can happen before Start;
-                    // the check in Start then sees INIT and skips a second service-state request.
+                    // Init runs here when instance is used before Start; the check in Start then
+                    // sees INIT and skips a second service-state request, and a handler whose Start
+                    // has already run it keeps its status and data.
                     serviceHandler.Init();
                 }
             }

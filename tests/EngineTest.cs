@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using StatsService;
 using UnityEngine;
@@ -18,6 +19,7 @@ public abstract class EngineTest : IDisposable
     protected readonly List<string> rows = new List<string>();
     protected StatsServer server;
     readonly string prefsFile = Path.Combine(Path.GetTempPath(), "drone-test-" + Guid.NewGuid().ToString("N") + ".txt");
+    readonly CultureInfo culture = CultureInfo.CurrentCulture;
 
     protected EngineTest()
     {
@@ -31,6 +33,7 @@ public abstract class EngineTest : IDisposable
     {
         EngineHost.Reset();
         EngineHost.Output = Console.WriteLine;
+        CultureInfo.CurrentCulture = culture;
         if (server != null)
         {
             server.Dispose();
@@ -51,6 +54,17 @@ public abstract class EngineTest : IDisposable
         GameObject go = new GameObject(name);
         go.tag = tag;
         return go;
+    }
+
+    /// <summary>
+    /// The rest of the test runs on a locale that writes decimals with a comma, as German does.
+    /// </summary>
+    protected static void CommaDecimals()
+    {
+        CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        comma.NumberFormat.NumberDecimalSeparator = ",";
+        comma.NumberFormat.NumberGroupSeparator = ".";
+        CultureInfo.CurrentCulture = comma;
     }
 
     protected static T Add<T>(GameObject go, Action<T> set = null) where T : Component

@@ -19,6 +19,7 @@ public class RaceTests : EngineTest
     [Fact]
     public void LapThroughAllGatesShowsNewBestAndUploadsLapWithSplits()
     {
+        CommaDecimals();
         PlayToLevel();
         LAPTimeUI ui = Add<LAPTimeUI>(Make("LapUI"), u =>
         {
@@ -34,8 +35,8 @@ public class RaceTests : EngineTest
         Pass("Gate0", 50);
         Frames(10);
 
-        Assert.Contains("NEW BEST: 0:3.00", Messages());
-        Assert.Equal("0:3.00", ui.BestTime.text);
+        Assert.Contains("NEW BEST: 0:3,00", Messages());
+        Assert.Equal("0:3,00", ui.BestTime.text);
         Assert.Contains(rows, r => r.StartsWith("service_track_lap_insert") && r.Contains("\"track_id\":1"));
         Assert.Equal(2, rows.FindAll(r => r.StartsWith("service_track_lappoint_insert")).Count);
     }
@@ -174,5 +175,11 @@ public class RaceTests : EngineTest
         Assert.Equal("0:10.50", row.time.text);
         row.SetRankEntry(new LAPTimeEntry { pilot = "X", lap_time = "n/a" });
         Assert.Equal("1666666:40.00", row.time.text);
+
+        CommaDecimals();
+        best.SaveLAPTime("Pilot9", 9.5f);
+        Assert.Equal("9.5", best.top10[0].lap_time);
+        row.SetRankEntry(JsonHelper.FromJson<LAPTimeEntry>("{\"Items\":[{\"pilot\":\"Y\",\"lap_time\":\"61.25\"}]}")[0]);
+        Assert.Equal("1:1,25", row.time.text);
     }
 }

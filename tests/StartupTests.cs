@@ -5,6 +5,7 @@ using System.Net.Sockets;
 using System.Threading;
 using LanriVik;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -139,6 +140,7 @@ public class StartupTests : EngineTest
     [InlineData(false)]
     public void QuitUploadsTheOrderWithItemsAndTheSessionThenOpensTheLink(bool delivered)
     {
+        CommaDecimals();
         PlayToLevel();
         EngineHost.Press("NewOrder");
         EngineHost.Run(5f);
@@ -178,17 +180,23 @@ public class StartupTests : EngineTest
         NothingThrew();
     }
 
-    [Fact]
-    public void OfflineQuitsAtOnceWithoutUploads()
+    [Theory]
+    [InlineData("")]
+    [InlineData("<html><body>502 Bad Gateway</body></html>")]
+    public void OfflineQuitsAtOnceWithoutUploads(string reply)
     {
         List<string> hits = new List<string>();
         string uri;
-        HttpListener service = EmptyReplies(hits, out uri);
+        HttpListener service = FixedReplies(reply, hits, out uri);
+        string linkOnFailure = null;
+        UnityAction onFailure = () => linkOnFailure = WebServiceHandler.instance.serviceStateData.link;
+        GenericEventManager.StartListening("WSUpdateServiceStateFailed", onFailure);
         try
         {
             BootCounted(uri);
             Frames(10);
             Assert.Equal(WSState.OFFLINE, WebServiceHandler.instance.GetStatus());
+            Assert.Equal("https://www.examplestudio.example/", linkOnFailure);
             Assert.Equal("loading", Menu());
             Assert.Equal(0, levelBuilds);
             // the level opened anyway, with the service object kept
@@ -206,14 +214,28 @@ public class StartupTests : EngineTest
         }
         finally
         {
+            GenericEventManager.StopListening("WSUpdateServiceStateFailed", onFailure);
             service.Close();
         }
     }
 
+    [Fact]
+    public void AHandlerStartedBeforeItsFirstUseKeepsItsStatusAndData()
+    {
+        StartServer();
+        WebServiceHandler handler = Add<WebServiceHandler>(Make("Services"), h => h.baseWebServiceURI = server.BaseUri);
+        Frames(10);
+        Assert.Equal(WSState.ONLINE, handler.GetStatus());
+        wsDataPlayer player = handler.playerData;
+        Assert.Same(handler, WebServiceHandler.instance);
+        Assert.Equal(WSState.ONLINE, handler.GetStatus());
+        Assert.Same(player, handler.playerData);
+    }
+
     /// <summary>
-    /// A service on a free loopback port that answers every request with an empty 200 reply.
+    /// A service on a free loopback port that answers every request with the same 200 reply.
     /// </summary>
-    static HttpListener EmptyReplies(List<string> hits, out string uri)
+    static HttpListener FixedReplies(string reply, List<string> hits, out string uri)
     {
         TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
@@ -230,7 +252,7 @@ public class StartupTests : EngineTest
                 {
                     HttpListenerContext context = listener.GetContext();
                     lock (hits) hits.Add(context.Request.Url.AbsolutePath);
-                    context.Response.Close();
+                    context.Response.Close(System.Text.Encoding.UTF8.GetBytes(reply), false);
                 }
             }
             catch (Exception)

@@ -1,10 +1,30 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.Networking;
 using System.Collections.Generic;
 using UnityEngine.Events;
 
 namespace LanriVik { 
+/// <summary>
+/// Reads a service reply. JsonUtility gives null for empty text and throws on malformed JSON, such
+/// as an error page; both come back as null, a failed reply.
+/// </summary>
+static class wsReply
+{
+    public static T FromJson<T>(string result) where T : class
+    {
+        try
+        {
+            return JsonUtility.FromJson<T>(result);
+        }
+        catch (ArgumentException)
+        {
+            return null;
+        }
+    }
+}
+
 /// <summary>
 /// Service-availability record. ParseResult fills this object from the JSON reply and raises an
 /// event that the handler uses to set its status.
@@ -21,17 +41,17 @@ public class wsServiceState
 
     public void ParseResult(string result)
     {
-        // JsonUtility returns null for empty or null text. Malformed JSON throws rather than
-        // returning null, so it never reaches the failure branch.
-        wsServiceState wsQuery = JsonUtility.FromJson<wsServiceState>(result);
+        // Empty text and malformed JSON both give null and take the failure branch.
+        wsServiceState wsQuery = wsReply.FromJson<wsServiceState>(result);
 
         if (wsQuery == null)
         {
-            GenericEventManager.TriggerEvent("WSUpdateServiceStateFailed");
-            // Sets state to 0 and fills fallback text and link so QuitNow still has a URL to open.
+            // Sets state to 0 and fills fallback text and link so QuitNow still has a URL to open;
+            // the event fires after them, so its handlers read the fallback.
             this.state = 0;
             this.msg = "Webservices at ExampleStudio could not be reached.";
             this.link = "https://www.examplestudio.example/";
+            GenericEventManager.TriggerEvent("WSUpdateServiceStateFailed");
             callback?.Invoke(false);
         }
         else
@@ -73,7 +93,7 @@ public class wsDataPlayer
 
     public void ParseResult(string result)
     {
-        wsDataPlayer wsQuery = JsonUtility.FromJson<wsDataPlayer>(result);
+        wsDataPlayer wsQuery = wsReply.FromJson<wsDataPlayer>(result);
 
         if (wsQuery == null)
         {
@@ -136,7 +156,7 @@ public class wsSession
 
     public void ParseResult(string result)
     {
-        wsSession wsQuery = JsonUtility.FromJson<wsSession>(result);
+        wsSession wsQuery = wsReply.FromJson<wsSession>(result);
 
         if (wsQuery == null)
         {
@@ -162,10 +182,9 @@ public class wsSession
     {
         Dictionary<string, string> keyValues = new Dictionary<string, string>();
         keyValues.Add("playerID", this.playerID.ToString());
-        // float.ToString uses the current culture, so on some locales the decimal separator is a
-        // comma, for example 12,5.
-        keyValues.Add("duration", this.duration.ToString());
-        keyValues.Add("airtime", this.airtime.ToString());
+        // Floats are sent with a decimal point whatever the player's locale, for example 12.5.
+        keyValues.Add("duration", this.duration.ToString(CultureInfo.InvariantCulture));
+        keyValues.Add("airtime", this.airtime.ToString(CultureInfo.InvariantCulture));
         keyValues.Add("crashes", this.crashes.ToString());
         return keyValues;
     }
@@ -184,7 +203,7 @@ public class wsTrackLAP
 
     public void ParseResult(string result)
     {
-        wsTrackLAP wsQuery = JsonUtility.FromJson<wsTrackLAP>(result);
+        wsTrackLAP wsQuery = wsReply.FromJson<wsTrackLAP>(result);
 
         if (wsQuery == null)
         {
@@ -211,7 +230,7 @@ public class wsTrackLAP
         Dictionary<string, string> keyValues = new Dictionary<string, string>();
         keyValues.Add("track_id", this.track_id.ToString());
         keyValues.Add("player_id", this.player_id.ToString());
-        keyValues.Add("lap_time", this.lap_time.ToString());
+        keyValues.Add("lap_time", this.lap_time.ToString(CultureInfo.InvariantCulture));
         return keyValues;
     }
 }
@@ -227,7 +246,7 @@ public class wsTrackLAPPoint
 
     public void ParseResult(string result)
     {
-        wsTrackLAPPoint wsQuery = JsonUtility.FromJson<wsTrackLAPPoint>(result);
+        wsTrackLAPPoint wsQuery = wsReply.FromJson<wsTrackLAPPoint>(result);
 
         if (wsQuery == null)
         {
@@ -252,7 +271,7 @@ public class wsTrackLAPPoint
         Dictionary<string, string> keyValues = new Dictionary<string, string>();
         keyValues.Add("tracklap_id", this.tracklap_id.ToString());
         keyValues.Add("checkpoint_no", this.checkpoint_no.ToString());
-        keyValues.Add("checkpoint_time", this.checkpoint_time.ToString());
+        keyValues.Add("checkpoint_time", this.checkpoint_time.ToString(CultureInfo.InvariantCulture));
         return keyValues;
     }
 }
@@ -271,7 +290,7 @@ public class wsOrderJobEntry
 
     public void ParseResult(string result)
     {
-        wsOrderJobEntry wsQuery = JsonUtility.FromJson<wsOrderJobEntry>(result);
+        wsOrderJobEntry wsQuery = wsReply.FromJson<wsOrderJobEntry>(result);
 
         if (wsQuery == null)
         {
