@@ -41,13 +41,15 @@ public class AlphaByDistance : MonoBehaviour
         Color color = myRenderer.material.color;
         var totalDistance = maxDistance - minDistance;
         var totalAlpha = maxAlpha - minAlpha;
-        // With the defaults at 55 units: 255 / 90 * 55 ≈ 155.8.
-        var newAlpha = (totalAlpha / totalDistance) * distance;
+        // minAlpha at minDistance up to maxAlpha at maxDistance, the other way round when inverted;
+        // with the defaults at 55 units: 255 / 90 * 45 = 127.5.
+        var newAlpha = minAlpha + (totalAlpha / totalDistance) * (distance - minDistance);
         if (invert)
         {
-            newAlpha = totalAlpha - newAlpha;
+            newAlpha = maxAlpha + minAlpha - newAlpha;
         }
-        Color newColor = new Color(color.r, color.g, color.b , newAlpha);
+        // The alphas are given from 0 to 255, a colour's alpha runs from 0 to 1.
+        Color newColor = new Color(color.r, color.g, color.b , newAlpha / 255f);
         myRenderer.material.color = newColor;
     }
 }

@@ -82,7 +82,8 @@ public class AudioManager : MonoBehaviour
 
         for (int i = 0;i< audioSourcePool.Count;i++)
         {
-            if(audioSourcePool[i].source.isPlaying == false)
+            // A source whose object was destroyed compares equal to null and is dropped too.
+            if(audioSourcePool[i].source == null || audioSourcePool[i].source.isPlaying == false)
             {
                 removeThese.Add(audioSourcePool[i]);                                                    // Mark for removal
             }
@@ -91,6 +92,7 @@ public class AudioManager : MonoBehaviour
         for(int i = 0; i< removeThese.Count;i++)
         {
             audioSourcePool.Remove(removeThese[i]);                                                     // Remove the source
+            Destroy(removeThese[i].source);                                                             // Destroy the finished source component
         }
 
         // The timer restarts after each pass, so passes run about once per cleanUpInterval.
@@ -106,7 +108,8 @@ public class AudioManager : MonoBehaviour
     /// <param name="type">What the clip will be used for, this will be used to set the mixer group for the audio source</param>
     public static void PlaySound(AudioClip clip, AudioSystem.ClipType type)
     {
-        // Each call adds a new AudioSource component to the manager's GameObject.
+        // Each call adds a new AudioSource component to the manager's GameObject; the cleanup
+        // destroys it once it has finished.
         AudioSource src = instance.gameObject.AddComponent<AudioSource>();                              // Get reference to the audio manager script and add source to game object
 
         PlaySound(clip, type, src);                                                                     // Call PlaySound
@@ -121,8 +124,8 @@ public class AudioManager : MonoBehaviour
     /// <param name="parent">Parent Object for the audio source</param>
     public static void PlaySound(AudioClip clip, AudioSystem.ClipType type, Transform parent)
     {
-        // The new AudioSource lives on the parent, so it moves with it and is removed when the
-        // parent is destroyed.
+        // The new AudioSource lives on the parent, so it moves with it; the cleanup destroys it
+        // once it has finished or the parent is gone.
         AudioSource src = parent.gameObject.AddComponent<AudioSource>();                                // Get reference to parent object and add audio source to it
 
         PlaySound(clip, type, src);                                                                     // Call play sound
@@ -151,7 +154,8 @@ public class AudioManager : MonoBehaviour
         info.clip = clip;                                                                               // Set reference for later
         info.type = type;                                                                               // Set reference for later
 
-        // Tracked so RemovePlayedSources can drop the entry once the source stops playing.
+        // Tracked so RemovePlayedSources can drop the entry and destroy the source once it stops
+        // playing.
         manager.audioSourcePool.Add(info);                                                              // Add sound to the audio pool
     }
 

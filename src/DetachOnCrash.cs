@@ -18,7 +18,9 @@ public class DetachOnCrash : MonoBehaviour
     {
         Debug.Log("Contact");
 
-        // Expects to sit directly under the drone object that holds the Rigidbody.
+        // Expects to sit directly under the drone object that holds the Rigidbody; a part that has
+        // already broken off has no drone left to measure.
+        if (this.gameObject.transform.parent == null) return;
         Rigidbody dronerb = this.gameObject.transform.parent.gameObject.GetComponent<Rigidbody>();
 
         float impactForce = KineticEnergy(dronerb);

@@ -18,15 +18,16 @@ public class DisableMeshRenderByDistance : MonoBehaviour
         if (player != null && myRenderer != null)
         {
             var dist = Vector3.Distance(gameObject.transform.position, player.transform.position);
-            // Hidden when nearer than distance; at exactly distance or beyond it shows.
+            // Hidden when nearer than distance; at exactly distance or beyond it shows. Inverted,
+            // it shows only when nearer.
             if (dist < distance)
             {
-                myRenderer.enabled = false;
+                myRenderer.enabled = invert;
 
             }
             else
             {
-                myRenderer.enabled = true;
+                myRenderer.enabled = !invert;
             }
                 
         }

@@ -79,6 +79,7 @@ public class DroneAudioController : MonoBehaviour
         }
         totalMagnitude += pitch;
         totalMagnitude += roll;
+        totalMagnitude += turn;
 
         // Midpoint of the rotor speeds; with 20 and 46 it is 33, giving middle bands of 26.5 and
         // 39.5.
@@ -93,8 +94,6 @@ public class DroneAudioController : MonoBehaviour
 
         else
         {
-            // Totals above 1.4 up to 2 match no branch, so pitch and rotor speed keep their last
-            // values.
             if (totalMagnitude <= 0.75f)
             {
                 SmoothPitchTowards(DroneFlying, 1.0f);
@@ -105,7 +104,7 @@ public class DroneAudioController : MonoBehaviour
                 SmoothPitchTowards(DroneFlying, 1.2f);
                 UpdateRotorAnimationSpeed((rotorRange + maxRotorAnimationSpeed) / 2);
             }
-            else if (totalMagnitude > 2)
+            else
             {
                 SmoothPitchTowards(DroneFlying, 1.5f);
                 UpdateRotorAnimationSpeed(maxRotorAnimationSpeed);
@@ -123,12 +122,13 @@ public class DroneAudioController : MonoBehaviour
         {
             if (source.pitch > targetPitch)
             {
-                // Pitch moves 2 per second toward the target, e.g. 0.8 to 1.5 takes about 0.35 s.
-                source.pitch = source.pitch - Time.deltaTime * 2;
+                // Pitch moves 2 per second toward the target and stops on it, e.g. 0.8 to 1.5
+                // takes about 0.35 s.
+                source.pitch = Mathf.Max(source.pitch - Time.deltaTime * 2, targetPitch);
             }
             else
             {
-                source.pitch = source.pitch + Time.deltaTime * 2;
+                source.pitch = Mathf.Min(source.pitch + Time.deltaTime * 2, targetPitch);
             }
         }
     }

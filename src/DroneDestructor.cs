@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 
 public class DroneDestructor : MonoBehaviour
@@ -47,7 +48,8 @@ public class DroneDestructor : MonoBehaviour
 
         this.gameObject.GetComponent<DroneController>().enabled = false;
 
-        foreach (Transform model in modelRoot.transform)
+        // Walks a copy of the children, since each one leaves modelRoot inside the loop.
+        foreach (Transform model in modelRoot.transform.Cast<Transform>().ToArray())
         {
             foreach (DroneRotorRotation rotor in model.gameObject.GetComponents<DroneRotorRotation>())
             {

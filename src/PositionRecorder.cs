@@ -61,11 +61,12 @@ public class PositionRecorder : MonoBehaviour
     }
 
     /// <summary>
-    /// Needs at least one sample in recording, because the ghost is placed at its first sample.
-    /// Existing ghosts are removed first, so only one plays.
+    /// Plays the saved recording, placing the ghost at its first sample; without a saved
+    /// recording nothing happens. Existing ghosts are removed first, so only one plays.
     /// </summary>
     public void StartGhost()
     {
+        if (!recordingSaved) return;
         // Destroy all other ghosts
         foreach (GameObject g in GameObject.FindGameObjectsWithTag("Ghost"))
         {
@@ -73,9 +74,9 @@ public class PositionRecorder : MonoBehaviour
         }
         // Create the Ghost
         GameObject g2 = GameObject.Instantiate(ghost, new Vector3(
-            recording.First.Value.position.x, recording.First.Value.position.y, recording.First.Value.position.z),
+            finishedRecording.First.Value.position.x, finishedRecording.First.Value.position.y, finishedRecording.First.Value.position.z),
             new Quaternion(
-                recording.First.Value.rotation.x, recording.First.Value.rotation.y, recording.First.Value.rotation.z, recording.First.Value.rotation.w));
+                finishedRecording.First.Value.rotation.x, finishedRecording.First.Value.rotation.y, finishedRecording.First.Value.rotation.z, finishedRecording.First.Value.rotation.w));
         // The tag lets the next StartGhost find and remove this ghost. The "Ghost" tag must be
         // defined, or assigning it throws.
         g2.tag = "Ghost";

@@ -5,6 +5,7 @@ public class RespawnManager : MonoBehaviour
     public GameObject playerPrefab;
     public GameObject camRigPrefab;
     public Transform respawnLocation; // point, where respawn happens, put it to checkpoint location
+    bool jumpHeld;
 
     // Start is called before the first frame update
     void Start()
@@ -15,12 +16,14 @@ public class RespawnManager : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // Reads the legacy Input Manager axis "Jump", which must be defined. It fires every frame
-        // the axis is non-zero, so holding it respawns repeatedly.
-        if (Input.GetAxis("Jump") != 0f)
+        // Reads the legacy Input Manager axis "Jump", which must be defined. It fires once when the
+        // axis leaves zero, so a tap or a hold respawns one time.
+        bool jump = Input.GetAxis("Jump") != 0f;
+        if (jump && !jumpHeld)
         {
             Respawn();
         }
+        jumpHeld = jump;
     }
 
     void Respawn()

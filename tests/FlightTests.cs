@@ -128,6 +128,8 @@ public class FlightTests : EngineTest
         GameObject prop = Make("Prop", "Player");
         prop.transform.SetParent(model.transform);
         Add<DroneRotorRotation>(prop);
+        GameObject prop2 = Make("Prop2");
+        prop2.transform.SetParent(model.transform);
         GameObject arm = Make("Arm");
         arm.transform.SetParent(drone.transform);
         Add<Collider>(arm);
@@ -148,6 +150,11 @@ public class FlightTests : EngineTest
             Assert.Null(arm.transform.parent);
             Assert.Contains("Drone collides with checkpoint!", log);
             Assert.Null(prop.transform.parent);
+            Assert.Null(prop2.transform.parent);
+            Assert.NotNull(prop2.GetComponent<Rigidbody>());
+            EngineHost.Touch(arm, GameObject.Find("Ground"));
+            Frames(1);
+            Assert.DoesNotContain(log, line => line.StartsWith("Exception:"));
             Assert.Null(prop.GetComponent<DroneRotorRotation>());
             Assert.Equal("Untagged", prop.tag);
             Assert.False(drone.GetComponent<DroneController>().enabled);

@@ -55,6 +55,8 @@ public class MenuTests : EngineTest
         Assert.Equal(3, pool.Count);
         Frames(60);
         Assert.Empty(pool);
+        Assert.Null(manager.GetComponent<AudioSource>());
+        Assert.Empty(speaker.GetComponents<AudioSource>());
         GameObject sample = Make("Sample");
         AudioSource sampleSource = Add<AudioSource>(sample, s => s.clip = clip);
         Add<Slider>(sample, s => s.value = 75f);

@@ -107,6 +107,12 @@ public class SceneryTests : EngineTest
         Near(new Vector3(0.04f, 0f, 0f), replay.transform.position);
         Frames(5);
         Near(new Vector3(0.08f, 0f, 0f), replay.transform.position);
+
+        recorder.StartRecording();
+        recorder.StartGhost();
+        Frames(3);
+        recorder.StartGhost();
+        Assert.Contains(GameObject.FindGameObjectsWithTag("Ghost"), g => (g.transform.position - new Vector3(0.02f, 0f, 0f)).magnitude < 1e-3f);
     }
 
     [Fact]
@@ -121,7 +127,7 @@ public class SceneryTests : EngineTest
             player = Make("Drone", "Player");
             sign = Add<Renderer>(Make("Sign"));
             sign.transform.position = new Vector3(0f, 0f, 55f);
-            Add<AlphaByDistance>(sign.gameObject);
+            Add<AlphaByDistance>(sign.gameObject, a => a.minAlpha = 51f);
             invertedSign = Add<Renderer>(Make("Sign2"));
             invertedSign.transform.position = new Vector3(0f, 0f, -20f);
             Add<AlphaByDistance>(invertedSign.gameObject, a => a.invert = true);
@@ -130,12 +136,13 @@ public class SceneryTests : EngineTest
             Add<DisableMeshRenderByDistance>(tree.gameObject);
         });
         Frames(1);
-        Assert.Equal(255f / 90f * 55f, sign.material.color.a, 3);
-        Assert.Equal(255f - 255f / 90f * 20f, invertedSign.material.color.a, 3);
+        // 51 + 204 / 90 * 45 = 153 of 255, and inverted 10 units past minDistance: 1 - 10 / 90
+        Assert.Equal(0.6f, sign.material.color.a, 3);
+        Assert.Equal(1f - 10f / 90f, invertedSign.material.color.a, 3);
         Assert.False(tree.enabled);
         player.transform.position = new Vector3(0f, 0f, -50f);
         Frames(1);
-        Assert.Equal(255f / 90f * 55f, sign.material.color.a, 3);
+        Assert.Equal(0.6f, sign.material.color.a, 3);
         Assert.True(tree.enabled);
     }
 

@@ -262,6 +262,8 @@ namespace UnityEngine
         public static float Round(float f) { return (float)Math.Round(f); }
         public static float Log10(float f) { return (float)Math.Log10(f); }
         public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
+        public static float Min(float a, float b) { return Math.Min(a, b); }
+        public static float Max(float a, float b) { return Math.Max(a, b); }
         /// <summary>
         /// 1 for zero and positive values, -1 for negative ones.
         /// </summary>

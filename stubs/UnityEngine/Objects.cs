@@ -419,11 +419,15 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Walks a copy of the children, so unparenting inside the loop is safe.
+        /// Walks the children live, as the engine does: a child unparented inside the loop moves
+        /// the next one into its place, which the loop then skips.
         /// </summary>
         public IEnumerator GetEnumerator()
         {
-            return new List<Transform>(children).GetEnumerator();
+            for (int i = 0; i < children.Count; i++)
+            {
+                yield return children[i];
+            }
         }
 
         public void LookAt(Transform target)
