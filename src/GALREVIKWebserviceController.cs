@@ -97,10 +97,9 @@ public class GALREVIKWebserviceController : MonoBehaviour
             SessionStatsManager ssm = FindObjectOfType<SessionStatsManager>();
             if (ssm != null)
             {
-                WSResultCallback wSResultCallback = new WSResultCallback(QuitNow);
                 // QuitNow runs from this callback whatever the result, because it ignores its
                 // success flag.
-                ssm.SaveSession(wSResultCallback);
+                ssm.SaveSession(QuitNow);
                 willQuit = true;
             }
         }

@@ -71,8 +71,7 @@ public class ItemSpawner : MonoBehaviour
         }
         else
         {
-            var createdItem = Instantiate(itemPrefab, sl.gameObject.transform.position, sl.gameObject.transform.rotation);
-            return createdItem;
+            return Instantiate(itemPrefab, sl.gameObject.transform.position, sl.gameObject.transform.rotation);
         }
     }
 }

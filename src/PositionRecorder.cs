@@ -73,10 +73,7 @@ public class PositionRecorder : MonoBehaviour
             GameObject.Destroy(g);
         }
         // Create the Ghost
-        GameObject g2 = GameObject.Instantiate(ghost, new Vector3(
-            finishedRecording.First.Value.position.x, finishedRecording.First.Value.position.y, finishedRecording.First.Value.position.z),
-            new Quaternion(
-                finishedRecording.First.Value.rotation.x, finishedRecording.First.Value.rotation.y, finishedRecording.First.Value.rotation.z, finishedRecording.First.Value.rotation.w));
+        GameObject g2 = GameObject.Instantiate(ghost, finishedRecording.First.Value.position, finishedRecording.First.Value.rotation);
         // The tag lets the next StartGhost find and remove this ghost. The "Ghost" tag must be
         // defined, or assigning it throws.
         g2.tag = "Ghost";

@@ -20,7 +20,7 @@ public class UIAudioVolumeSampler : MonoBehaviour
 
         // The slider is taken to run from 0 to 100, while AudioSource.volume expects 0 to 1. A
         // value of 75 gives 0.75.
-        audioSample.volume = (float)UISlider.value / 100f;
+        audioSample.volume = UISlider.value / 100f;
         audioSample.Play();
     }
 }
