@@ -83,7 +83,7 @@ public class DroneAudioController : MonoBehaviour
 
         // Midpoint of the rotor speeds; with 20 and 46 it is 33, giving middle bands of 26.5 and
         // 39.5.
-        float rotorRange = (minRotorAnimationSpeed + maxRotorAnimationSpeed) / 2;
+        float rotorMidSpeed = (minRotorAnimationSpeed + maxRotorAnimationSpeed) / 2;
 
         if (totalMagnitude == 0)
         {
@@ -97,12 +97,12 @@ public class DroneAudioController : MonoBehaviour
             if (totalMagnitude <= 0.75f)
             {
                 SmoothPitchTowards(DroneFlying, 1.0f);
-                UpdateRotorAnimationSpeed((rotorRange + minRotorAnimationSpeed) / 2);
+                UpdateRotorAnimationSpeed((rotorMidSpeed + minRotorAnimationSpeed) / 2);
             }
             else if (totalMagnitude <= 1.4f)
             {
                 SmoothPitchTowards(DroneFlying, 1.2f);
-                UpdateRotorAnimationSpeed((rotorRange + maxRotorAnimationSpeed) / 2);
+                UpdateRotorAnimationSpeed((rotorMidSpeed + maxRotorAnimationSpeed) / 2);
             }
             else
             {

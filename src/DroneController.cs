@@ -47,8 +47,7 @@ public class DroneController : MonoBehaviour
         float vertRotation = rollPitch.y * mySettings.pitchSense * rb.mass;
         float horizontal = yaw * mySettings.yawSense * rb.mass;
 
-        // With this argument order vertical and vertRotation are clamped; horizontal passes
-        // unchanged.
+        // vertical and vertRotation are clamped; horizontal passes unchanged.
         RespectRotationLimits(ref vertical, ref vertRotation, ref horizontal);
 
         if (mySettings.invertMouse)
@@ -61,28 +60,28 @@ public class DroneController : MonoBehaviour
         rb.AddRelativeTorque(new Vector3(vertRotation * Time.deltaTime, horizontal * Time.deltaTime, vertical * Time.deltaTime * -1), ForceMode.Impulse);
     }
 
-    private void RespectRotationLimits(ref float hor, ref float vert, ref float vertRot)
+    private void RespectRotationLimits(ref float vertical, ref float vertRotation, ref float horizontal)
     {
         // A limit of zero or less turns clamping off; otherwise values stay within
         // ±maxRotationLimit.
         if (maxRotationLimit > 0)
         {
-            if (vert > 0 && vert > maxRotationLimit)
+            if (vertRotation > 0 && vertRotation > maxRotationLimit)
             {
-                vert = maxRotationLimit;
+                vertRotation = maxRotationLimit;
             }
-            if (vert < 0 && vert < maxRotationLimit * -1)
+            if (vertRotation < 0 && vertRotation < maxRotationLimit * -1)
             {
-                vert = maxRotationLimit * -1;
+                vertRotation = maxRotationLimit * -1;
             }
 
-            if (hor > 0 && hor > maxRotationLimit)
+            if (vertical > 0 && vertical > maxRotationLimit)
             {
-                hor = maxRotationLimit;
+                vertical = maxRotationLimit;
             }
-            if (hor < 0 && hor < maxRotationLimit * -1)
+            if (vertical < 0 && vertical < maxRotationLimit * -1)
             {
-                hor = maxRotationLimit * -1;
+                vertical = maxRotationLimit * -1;
             }
         }
     }

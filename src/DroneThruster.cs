@@ -143,21 +143,21 @@ public class DroneThruster : MonoBehaviour
 
     public void UpdateParticleSystem()
     {
-        float mindSpeed;
+        float particleSpeed;
 
         if (pushThrust)
         {
-            mindSpeed = thrustToAfterburnerRatio * maxthrustPower * thrustInput * Time.deltaTime;
+            particleSpeed = thrustToAfterburnerRatio * maxthrustPower * thrustInput * Time.deltaTime;
         }
         else
         {
-            mindSpeed = thrustToAfterburnerRatio * currThrust;
+            particleSpeed = thrustToAfterburnerRatio * currThrust;
         }
 
         for (int i = 0; i < thrustParticleSystems.Length; i++)
         {
             ParticleSystem.MainModule main = thrustParticleSystems[i].main;
-            main.startSpeed = mindSpeed;
+            main.startSpeed = particleSpeed;
         }
     }
 

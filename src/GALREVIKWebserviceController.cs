@@ -263,9 +263,9 @@ public class GALREVIKWebserviceController : MonoBehaviour
         SetupMenu.SetActive(false);
     }
 
-    void OnPlayerCreated(bool successs)
+    void OnPlayerCreated(bool success)
     {
-        if (successs)
+        if (success)
         {
             // At this point playerData.id holds the id that the create reply parsed in.
             wsHandler.playerData.nickname = playerNameInput.text;

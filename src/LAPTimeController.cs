@@ -116,9 +116,9 @@ public class LAPTimeController : MonoBehaviour
     /// </summary>
     public static void SetActiveTrack(string name, int setLastGateNo)
     {
-        LAPTimeController LAPTimeController = instance;
-        LAPTimeController.lastCheckPointNo = setLastGateNo;
-        LAPTimeController.activeLAP = LAPTimeController.GetRegisteredLAP(name);
+        LAPTimeController controller = instance;
+        controller.lastCheckPointNo = setLastGateNo;
+        controller.activeLAP = controller.GetRegisteredLAP(name);
     }
 
     LAPTimeData GetRegisteredLAP(string name)
@@ -145,67 +145,67 @@ public class LAPTimeController : MonoBehaviour
     /// </summary>
     public static void TouchCheckPoint(int no)
     {
-        LAPTimeController LAPTimeController = instance;
+        LAPTimeController controller = instance;
 
         // timer gestartet?
         if (no == 0)
         {
             // Touching gate 0 before the last gate restarts the lap without saving it.
-            if (LAPTimeController.isRunning && LAPTimeController.nextCheckPointNo == 0)
+            if (controller.isRunning && controller.nextCheckPointNo == 0)
             {
                 // End current Time
-                LAPTimeController.StopLAPTime();
+                controller.StopLAPTime();
             }
 
             // Start Time
-            LAPTimeController.StartLAPTime();
-            LAPTimeController.nextCheckPointNo = 1;
-            AudioManager.PlaySound(LAPTimeController.checkPointSound, AudioSystem.ClipType.Notifications);
+            controller.StartLAPTime();
+            controller.nextCheckPointNo = 1;
+            AudioManager.PlaySound(controller.checkPointSound, AudioSystem.ClipType.Notifications);
         }
         else
         {
-            if (!LAPTimeController.isRunning)
+            if (!controller.isRunning)
             {
                 return;
             }
 
-            if (no != LAPTimeController.nextCheckPointNo)
+            if (no != controller.nextCheckPointNo)
             {
                 ScreenMessageManager.PutMessage("Wrong Checkpoint", Color.white, Color.red);
                 return;
             }
 
-            if (no == LAPTimeController.lastCheckPointNo)
+            if (no == controller.lastCheckPointNo)
             {
-                LAPTimeController.nextCheckPointNo = 0;
+                controller.nextCheckPointNo = 0;
             }
             else
             {
-                LAPTimeController.nextCheckPointNo++;
+                controller.nextCheckPointNo++;
             }
 
             // The list is cleared at lap start and only accepted gates are appended, so the split
             // for gate n sits at index n-1.
-            float cpTime = Time.time - LAPTimeController.currentStartTime;
-            LAPTimeController.activeLAP.checkPointTimes.Add(cpTime);
-            string timeS = LAPTimeController.GetCurrentTime();
+            float cpTime = Time.time - controller.currentStartTime;
+            controller.activeLAP.checkPointTimes.Add(cpTime);
+            string timeS = controller.GetCurrentTime();
             // Zero or negative means this split is as fast as or faster than the best. It is also
             // 0 when no best split exists yet.
-            float DeltaTime = LAPTimeController.GetCheckPointDeltaTime(no);
+            float deltaTime = controller.GetCheckPointDeltaTime(no);
 
             // bestes Tor
-            if (DeltaTime <= 0)
+            if (deltaTime <= 0)
             {
-                ScreenMessageManager.PutMessage(timeS + "   " + LAPTimeController.GetFormatedDeltaTime(DeltaTime), Color.black, Color.green);
+                ScreenMessageManager.PutMessage(timeS + "   " + controller.GetFormatedDeltaTime(deltaTime), Color.black, Color.green);
             }
             else
             {
                 // A positive delta needs an explicit '+', while a negative one already carries its
                 // own '-'.
-                ScreenMessageManager.PutMessage(timeS + "   +" + LAPTimeController.GetFormatedDeltaTime(DeltaTime), Color.white, Color.red);
+                ScreenMessageManager.PutMessage(timeS + "   +" + controller.GetFormatedDeltaTime(deltaTime), Color.white, Color.red);
             }
-            AudioManager.PlaySound(LAPTimeController.checkPointSound, AudioSystem.ClipType.Notifications);
-            LAPTimeController.statsCheckPoints++;
+            AudioManager.PlaySound(controller.checkPointSound, AudioSystem.ClipType.Notifications);
+            controller.statsCheckPoints++;
             GenericEventManager.TriggerEvent("CheckPointReached");
         }
     }

@@ -47,12 +47,12 @@ public class PositionRecorder : MonoBehaviour
         Debug.Log("Starte Aufzeichnung...");
     }
 
-    public void StopRecording(bool _saveRecording)
+    public void StopRecording(bool saveRecording)
     {
         isRecording = false;
         Debug.Log("Aufzeichnung gestoppt!");
 
-        if (_saveRecording)
+        if (saveRecording)
         {
             // This is a copy, so a later StartRecording leaves the saved recording intact.
             finishedRecording = new LinkedList<PositionData>(recording);
@@ -73,11 +73,11 @@ public class PositionRecorder : MonoBehaviour
             GameObject.Destroy(g);
         }
         // Create the Ghost
-        GameObject g2 = GameObject.Instantiate(ghost, finishedRecording.First.Value.position, finishedRecording.First.Value.rotation);
+        GameObject newGhost = GameObject.Instantiate(ghost, finishedRecording.First.Value.position, finishedRecording.First.Value.rotation);
         // The tag lets the next StartGhost find and remove this ghost. The "Ghost" tag must be
         // defined, or assigning it throws.
-        g2.tag = "Ghost";
-        GhostPlayer ghostPlayer = g2.GetComponent<GhostPlayer>();
+        newGhost.tag = "Ghost";
+        GhostPlayer ghostPlayer = newGhost.GetComponent<GhostPlayer>();
         if (ghostPlayer == null)
         {
             Debug.LogError("Ghost-Prefab hat keinen GhostPlayer-Script zugewiesen!");

@@ -56,8 +56,8 @@ public class PredictionalRotationAndLookAt : MonoBehaviour
     private Vector3 GetPredictionPosition(float predictionTime)
     {
         // The rigidbody of the drone is needed to get its velocity
-        Rigidbody temp = drone.GetComponent<Rigidbody>();
+        Rigidbody droneBody = drone.GetComponent<Rigidbody>();
         // Calculation for the future position
-        return temp.position + predictionTime * temp.velocity;
+        return droneBody.position + predictionTime * droneBody.velocity;
     }
 }
