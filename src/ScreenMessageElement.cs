@@ -70,8 +70,8 @@ public class ScreenMessageElement : MonoBehaviour
         // The loop allows one frame per 1/255 of starting alpha, but the actual fade is speed
         // times frame time. At 5 per second and 60 fps, a full alpha clears in about 12 frames,
         // and later frames push it below zero.
-        int v = (int)(UIBackgroundImage.color.a * 255);
-        for (int i = v; i >= 0; i--)
+        int alphaSteps = (int)(UIBackgroundImage.color.a * 255);
+        for (int i = alphaSteps; i >= 0; i--)
         {
             Color col = UIBackgroundImage.color;
             col.a -= fadeOutBGSpeed * Time.deltaTime;
@@ -82,8 +82,8 @@ public class ScreenMessageElement : MonoBehaviour
 
     IEnumerator FadeOutText()
     {
-        int v = (int)(UIText.color.a * 255);
-        for (int i = v; i >= 0; i--)
+        int alphaSteps = (int)(UIText.color.a * 255);
+        for (int i = alphaSteps; i >= 0; i--)
         {
             Color col = UIText.color;
             col.a -= fadeOutTextSpeed * Time.deltaTime;
